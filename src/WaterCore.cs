@@ -289,4 +289,11 @@ public class WaterCore : MonoBehaviour
             mReflectionRT = null;
         }
     }
+
+    public enum WaterQuality
+    {
+        Low,
+        Medium,
+        High
+    }
 }
