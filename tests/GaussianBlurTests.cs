@@ -6,9 +6,7 @@ public class GaussianBlurTests : SceneTest
     [Fact]
     public void BlursTheScreenAtReducedSizeThenSendsItOn()
     {
-        GameObject go = new GameObject("Main Camera");
-        go.AddComponent<Camera>();
-        GaussianBlur blur = go.AddComponent<GaussianBlur>();
+        GaussianBlur blur = MainCamera().gameObject.AddComponent<GaussianBlur>();
         blur.blurMat = new Material(Shader.Find("blurMat"));
         blur.blurRTQuality = GaussianBlur.RTQuality.Quater;
 

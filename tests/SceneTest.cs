@@ -25,6 +25,21 @@ public abstract class SceneTest
         return f;
     }
 
+    // A main camera under "Player", as Main places it.
+    protected static Camera MainCamera()
+    {
+        GameObject go = new GameObject("Main Camera");
+        go.tag = "MainCamera";
+        go.transform.SetParent(new GameObject("Player").transform);
+        return go.AddComponent<Camera>();
+    }
+
+    // Those of the keywords that the material has enabled.
+    protected static string[] Enabled(Material m, params string[] keywords)
+    {
+        return Array.FindAll(keywords, m.IsKeywordEnabled);
+    }
+
     protected static void Near(Vector3 expected, Vector3 actual)
     {
         Assert.True((expected - actual).magnitude < 1e-3f, "expected " + expected + ", got " + actual);

@@ -15,9 +15,7 @@ public class SeaOfCloudsTests : SceneTest
     // Runs one frame.
     SeaOfClouds Build(params (string, object)[] fields)
     {
-        GameObject camGo = new GameObject("Main Camera");
-        camGo.tag = "MainCamera";
-        mCam = camGo.AddComponent<Camera>();
+        mCam = MainCamera();
         GameObject root = new GameObject("SeaOfClouds");
         root.SetActive(false);
         for (int i = 0; i < 2; i++)
