@@ -86,9 +86,9 @@ public class LookCamera : MonoBehaviour
         {
             Vector3 targetPos = m_camera.position;
 
-            // A Slerp with t = 1 returns the target rotation itself; LookRotation takes the camera
-            // position as a direction from the origin.
-            Quaternion outQua = Quaternion.Slerp(head.rotation, Quaternion.LookRotation(targetPos), 1);
+            // A Slerp with t = 1 returns the target rotation itself: the head looking from its own
+            // position to the camera.
+            Quaternion outQua = Quaternion.Slerp(head.rotation, Quaternion.LookRotation(targetPos - head.position), 1);
             outQua = Quaternion.Euler(outQua.eulerAngles + front);
 
 
