@@ -162,7 +162,7 @@ namespace UnityEngine
     {
         readonly Dictionary<string, Vector4[]> m_Arrays = new Dictionary<string, Vector4[]>();
 
-        public void SetVectorArray(string name, Vector4[] values) { m_Arrays[name] = (Vector4[])values.Clone(); }
+        public void SetVectorArray(string name, Vector4[] values) { m_Arrays[name] = values; }
     }
 
     public class Texture : Object
@@ -173,7 +173,6 @@ namespace UnityEngine
     {
         public int width;
         public int height;
-        public int depth;
         public RenderTextureFormat format;
         public FilterMode filterMode = FilterMode.Bilinear;
         public int antiAliasing = 1;
@@ -182,7 +181,6 @@ namespace UnityEngine
         {
             this.width = width;
             this.height = height;
-            this.depth = depth;
             this.format = format;
         }
 
