@@ -251,7 +251,12 @@ public class SceneNatureManager : MonoBehaviour {
             rtFormat = RenderTextureFormat.RHalf;
         }
 
-        // The mask is half the main camera's resolution in each axis: 1280x720 gives 640x360.
+        // The mask is half the main camera's resolution in each axis: 1280x720 gives 640x360; a
+        // refresh gives the last one back to the pool first.
+        if (m_BloomMask)
+        {
+            RenderTexture.ReleaseTemporary(m_BloomMask);
+        }
         m_BloomMask = RenderTexture.GetTemporary(m_MainCam.pixelWidth >> 1, m_MainCam.pixelHeight >> 1, 0, rtFormat);
 
         // The mask camera is made once and parented to the main camera so it follows its view;
@@ -305,7 +310,7 @@ public class SceneNatureManager : MonoBehaviour {
 
         if (m_BloomMask)
         {
-            m_BloomMask.Release();
+            RenderTexture.ReleaseTemporary(m_BloomMask);
             m_BloomMask = null;
         }
     }

@@ -160,7 +160,7 @@ public class WaterCore : MonoBehaviour
 
         if (mSceneUnderWater != null)
         {
-            mSceneUnderWater.Release();
+            RenderTexture.ReleaseTemporary(mSceneUnderWater);
             mSceneUnderWater = null;
         }
     }
@@ -285,7 +285,7 @@ public class WaterCore : MonoBehaviour
 
         if (mReflectionRT != null)
         {
-            mReflectionRT.Release();
+            RenderTexture.ReleaseTemporary(mReflectionRT);
             mReflectionRT = null;
         }
     }

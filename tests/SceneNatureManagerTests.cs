@@ -87,6 +87,10 @@ public class SceneNatureManagerTests : SceneTest
         SceneNatureManager nature = Nature();
         nature.UpdateTarget(mTarget, mCam);
         PostProcessingBehaviour pp = mCam.GetComponent<PostProcessingBehaviour>();
+        // Start refreshes once more, as after Main's UpdateTarget: the mask is still the only
+        // temporary held.
+        PlayerLoop.Frame(0.02f);
+        Assert.Equal(new[] { MaskCamera().targetTexture }, RenderTexture.temporaries);
 
         nature.开启泛光 = false;
         nature.RefreshNatureProperties();

@@ -184,14 +184,17 @@ namespace UnityEngine
             this.format = format;
         }
 
+        // The pool's temporaries that are out and not yet given back, for the host to read.
+        public static readonly HashSet<RenderTexture> temporaries = new HashSet<RenderTexture>();
+
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format)
         {
-            return new RenderTexture(width, height, depthBuffer, format);
+            RenderTexture temp = new RenderTexture(width, height, depthBuffer, format);
+            temporaries.Add(temp);
+            return temp;
         }
 
-        // No pixels are held, so there is nothing to free.
-        public static void ReleaseTemporary(RenderTexture temp) { }
-        public void Release() { }
+        public static void ReleaseTemporary(RenderTexture temp) { temporaries.Remove(temp); }
     }
 
     public class Mesh : Object
