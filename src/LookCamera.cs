@@ -93,7 +93,7 @@ public class LookCamera : MonoBehaviour
 
 
             //将头转过头背后是错误的情况修正回正确朝向
-            if (Mathf.Abs(outQua.eulerAngles.y - head.rotation.eulerAngles.y) > MaxRota)
+            if (Mathf.Abs(Mathf.DeltaAngle(head.rotation.eulerAngles.y, outQua.eulerAngles.y)) > MaxRota)
             {
                 int s = -1;
                 if (head.rotation.eulerAngles.y >= rightAngles.x)

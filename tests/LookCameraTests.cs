@@ -61,5 +61,12 @@ public class LookCameraTests : SceneTest
         look.delayTime = 0;
         Frames(1);
         Assert.Equal(225, look.head.eulerAngles.y, 2);
+
+        // A small turn across 0/360 is no swing: from 350 the head turns on to the camera.
+        PlayerLoop.Reset();
+        look = Head(new Vector3(11, 1.6f, 10), 350);
+        look.delayTime = 0;
+        Frames(1);
+        Near(new Vector3(1, 0, 10).normalized, look.head.forward);
     }
 }

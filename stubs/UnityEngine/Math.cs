@@ -191,5 +191,10 @@ namespace UnityEngine
         public static float Clamp(float value, float min, float max) { return value < min ? min : (value > max ? max : value); }
         public static float Abs(float f) { return Math.Abs(f); }
         public static float Floor(float f) { return (float)Math.Floor(f); }
+        public static float DeltaAngle(float current, float target)
+        {
+            float delta = (target - current) % 360;
+            return delta > 180 ? delta - 360 : (delta <= -180 ? delta + 360 : delta);
+        }
     }
 }
