@@ -288,6 +288,7 @@ namespace GraphicsLib
             CheckInstancingMats();
 
             mInstancedMesh = null;
+            if (mInstancedMat != null) Destroy(mInstancedMat);
             mInstancedMat = null;
             mInstancedMatrixs = new Matrix4x4[mCloudCnt];
             mInstancedProps = new MaterialPropertyBlock();
@@ -351,11 +352,11 @@ namespace GraphicsLib
         /// <summary>
         /// Issues one instanced draw per frame covering every collected card; the matrix array is
         /// sized to the full card count, so slots for null or skipped renderers stay at their last
-        /// value or zero.
+        /// value or zero. With no mesh on the first card, nothing is drawn.
         /// </summary>
         protected void DrawInstanceds()
         {
-            if (mEnableGPUInstancing)
+            if (mEnableGPUInstancing && mInstancedMesh != null)
             {
                 Graphics.DrawMeshInstanced(mInstancedMesh, 0, mInstancedMat, mInstancedMatrixs, mInstancedMatrixs.Length, mInstancedProps);
             }
@@ -374,6 +375,9 @@ namespace GraphicsLib
             if (!mEnableDynamicBatching)
                 return;
 
+            // The last setup's copies are no longer on any card once the originals are restored.
+            if (mDynamicMat != null) Destroy(mDynamicMat);
+            foreach (Mesh mesh in mDynamicMeshes.Values) Destroy(mesh);
             mDynamicMat = null;
             mDynamicMeshes.Clear();
 
