@@ -9,8 +9,8 @@ public class GaussianBlur : MonoBehaviour
     {
         // Each RTQuality step halves both sides: a 1920x1080 source at Quater (2) blurs at
         // 480x270.
-        int rtW = (int)source.width >> (int)blurRTQuality;
-        int rtH = (int)source.height >> (int)blurRTQuality;
+        int rtW = source.width >> (int)blurRTQuality;
+        int rtH = source.height >> (int)blurRTQuality;
 
         RenderTexture texRead = RenderTexture.GetTemporary(rtW, rtH, 0, source.format);
         RenderTexture texWrite = RenderTexture.GetTemporary(rtW, rtH, 0, source.format);
