@@ -431,12 +431,12 @@ namespace GraphicsLib
             }
             else
             {
-                Vector2 stbak = mat.mainTextureScale;
-                Vector2 obak = mat.mainTextureOffset;
-                st.x = stbak.x;
-                st.y = stbak.y;
-                st.z = obak.x;
-                st.w = obak.y;
+                Vector2 scale = mat.mainTextureScale;
+                Vector2 offset = mat.mainTextureOffset;
+                st.x = scale.x;
+                st.y = scale.y;
+                st.z = offset.x;
+                st.w = offset.y;
             }
 
             int cnt = 4;
@@ -481,24 +481,24 @@ namespace GraphicsLib
                 if (Application.isPlaying)
                     Debug.Log("云海柔化穿插交界开启了渲染深度贴图模式，注意性能，建议移动平台默认关闭，玩家主动开启");
             }
-            UpdateSofeEdgeKeyword(mode == DepthTextureMode.Depth);
+            UpdateSoftEdgeKeyword(mode == DepthTextureMode.Depth);
         }
 
         /// <summary>
         /// Sets the keyword on the collected originals and on both generated copies, so switching
         /// modes keeps soft edges consistent.
         /// </summary>
-        protected void UpdateSofeEdgeKeyword(bool val)
+        protected void UpdateSoftEdgeKeyword(bool val)
         {
             for (int i = 0, imax = mCloudMats.Length; i < imax; i++)
             {
-                SetMatSofeEdgeKeyword(mCloudMats[i], val);
+                SetMatSoftEdgeKeyword(mCloudMats[i], val);
             }
-            SetMatSofeEdgeKeyword(mInstancedMat, val);
-            SetMatSofeEdgeKeyword(mDynamicMat, val);
+            SetMatSoftEdgeKeyword(mInstancedMat, val);
+            SetMatSoftEdgeKeyword(mDynamicMat, val);
         }
 
-        protected void SetMatSofeEdgeKeyword(Material mat, bool enable)
+        protected void SetMatSoftEdgeKeyword(Material mat, bool enable)
         {
             if (mat != null)
             {
