@@ -72,20 +72,20 @@ public class Driver : MonoBehaviour
 		
 		Type kTypeS = null;
 		if(_isIl2cpp) {        	
-			var s = AppDomain.CurrentDomain.GetAssemblies();
-            for (int i = 0; i < s.Length; i++) {
-                kTypeS = s[i].GetType("Main");
+			var assemblies = AppDomain.CurrentDomain.GetAssemblies();
+            for (int i = 0; i < assemblies.Length; i++) {
+                kTypeS = assemblies[i].GetType("Main");
                 if (kTypeS != null)break;
         	}        		
 		}
 		else {
-			string str = persistentPathName + "script.ab";
-			if (!File.Exists(str))
-				str = streamingPathName + "script.ab";
-			Debug.Log(str);
-            AssetBundle ab = AssetBundle.LoadFromFile(str);
-			TextAsset ta1 = ab.LoadAsset<TextAsset>("script");
-			byte[] data = ta1.bytes;
+			string scriptPath = persistentPathName + "script.ab";
+			if (!File.Exists(scriptPath))
+				scriptPath = streamingPathName + "script.ab";
+			Debug.Log(scriptPath);
+            AssetBundle ab = AssetBundle.LoadFromFile(scriptPath);
+			TextAsset scriptAsset = ab.LoadAsset<TextAsset>("script");
+			byte[] data = scriptAsset.bytes;
 			ab.Unload(true);
             Assembly kAssembly = Assembly.Load(data);
             kTypeS = kAssembly.GetType("Main", true);
